@@ -24,7 +24,7 @@ public class PowerUpController : MonoBehaviour {
 		thisTransform = transform;
 	}
 	
-	void EndGame () {
+	public void EndGame () {
 		Destroy (gameObject);
 	}
 	

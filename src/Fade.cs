@@ -1,0 +1,1 @@
+public enum Fade { In, Out }
