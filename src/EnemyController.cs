@@ -92,19 +92,6 @@ public class EnemyController : MonoBehaviour {
 	public virtual void Start () {
 		thisTransform = transform;
 		
-		// setting Random seed to X*1000
-		Random.seed = Mathf.FloorToInt(Mathf.Abs(thisTransform.position.x * 1000));
-		// Drawn before the difficulty boost below, so the boost to moveSidewaysMaxSpeed doesn't
-		// affect this enemy's speed.
-		moveSidewaysSpeed = Random.Range(-moveSidewaysMaxSpeed, moveSidewaysMaxSpeed);
-		
-		spawnTime = Time.time;
-		moveSpaceInvaderLastHorizontal = thisTransform.position.y;
-		
-		
-		// powerups
-		Random.seed = Mathf.FloorToInt(Time.time * 10);
-		
 		// difficulty adjustments
 		float newMoveDownSpeed = moveDownSpeed + GlobalVars.difficulty * 
 			(moveDownSpeed - moveDownSpeed * maxBoostRatio) / (1 - maxBoostDifficulty);
@@ -120,6 +107,16 @@ public class EnemyController : MonoBehaviour {
 			(chasePlayerSpeed - chasePlayerSpeed * maxBoostRatio) / (1 - maxBoostDifficulty);
 		chasePlayerSpeed = Mathf.Clamp(newChasePlayerSpeed, chasePlayerSpeed, maxBoostRatio * chasePlayerSpeed);
 		
+		// setting Random seed to X*1000
+		Random.seed = Mathf.FloorToInt(Mathf.Abs(thisTransform.position.x * 1000));
+		moveSidewaysSpeed = Random.Range(-moveSidewaysMaxSpeed, moveSidewaysMaxSpeed);
+		
+		spawnTime = Time.time;
+		moveSpaceInvaderLastHorizontal = thisTransform.position.y;
+		
+		
+		// powerups
+		Random.seed = Mathf.FloorToInt(Time.time * 10);
 		
 		// Off-screen check runs once a second after a 5 second delay instead of every frame.
 		InvokeRepeating("CheckForDestroy", 5, 1);

@@ -73,6 +73,10 @@ public class GameController : MonoBehaviour
 
 	public AudioClip explosionSound05;
 
+	public AudioClip powerUpSoundGun;
+
+	public AudioClip powerUpSoundShield;
+
 	/// <summary>
 	/// This scales elapsed game time in all three difficulty terms at once.
 	/// </summary>
@@ -146,11 +150,11 @@ public class GameController : MonoBehaviour
 		GlobalVars.gameController = this as GameController;
 		GlobalVars.isPaused = false;
 		mainMenuPanel.BringIn();
-		// The repeat rate is hard-coded at 0.1 s and does not read scoreboardUpdateRate.
-		InvokeRepeating("UpdateScoreboard", 2, 0.1f);
+		InvokeRepeating("UpdateScoreboard", 2, scoreboardUpdateRate);
 		// Explosion requests raised through GlobalVars.playExplosion are handled at most once per
 		// 0.1 s, so many hits in one burst play one sound.
 		InvokeRepeating("PlayExplosionSound", 2, 0.1f);
+		InvokeRepeating("PlayPowerUpSound", 2, 0.1f);
 		PlayerPrefs.Save();
 		UpdateHighScore();
 		LoadSettings();
@@ -423,6 +427,18 @@ public class GameController : MonoBehaviour
 					PlaySound(explosionSound05, GlobalVars.mainCameraTransform);
 					break;
 			}
+		}
+	}
+	
+	public virtual void PlayPowerUpSound()
+	{
+		if (GlobalVars.playPowerUpSoundGun) {
+			GlobalVars.playPowerUpSoundGun = false;
+			PlaySound(powerUpSoundGun, GlobalVars.mainCameraTransform);
+		}
+		if (GlobalVars.playPowerUpSoundShield) {
+			GlobalVars.playPowerUpSoundShield = false;
+			PlaySound(powerUpSoundShield, GlobalVars.mainCameraTransform);
 		}
 	}
 	

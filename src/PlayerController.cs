@@ -123,9 +123,7 @@ public class PlayerController : MonoBehaviour {
 	void Update () {
 		if( !GlobalVars.isPaused ) {
 			if( allowInput ) {
-				// Applied per frame without Time.deltaTime, so speed per second follows the frame
-				// rate.
-				float newX = thisTransform.position.x + (inputX * moveSpeed);
+				float newX = thisTransform.position.x + (inputX * moveSpeed * Time.deltaTime);
 				thisTransform.position = new Vector3( newX, thisTransform.position.y, thisTransform.position.z );
 					
 				float curZ = (inputX * -30.0f); 
@@ -183,6 +181,8 @@ public class PlayerController : MonoBehaviour {
 	        kalmanP			= ( 1 - kalmanK ) * kalmanP;
 	
 	        inputX = kalmanX;
+		 } else {
+			inputX = 0;
 		 }
 		
 		// Add keyboard input for PC play testing

@@ -22,6 +22,7 @@ public class PowerUpController : MonoBehaviour {
 	
 	void Start () {
 		thisTransform = transform;
+		InvokeRepeating ("CheckForDestroy", 5, 1);
 	}
 	
 	public void EndGame () {

@@ -90,6 +90,8 @@ public static class Host {
 		game.explosionSound03 = Clip("explosion03", 1);
 		game.explosionSound04 = Clip("explosion04", 1);
 		game.explosionSound05 = Clip("explosion05", 1);
+		game.powerUpSoundGun = Clip("powerup_gun", 1);
+		game.powerUpSoundShield = Clip("powerup_shield", 1);
 
 		// The pause button keeps to the top right corner on any screen.
 		var bias = game.pauseButtonPanel.gameObject.AddComponent<BiasController>();

@@ -330,7 +330,7 @@ public static class Engine {
 	}
 
 	public static void Broadcast (string method) {
-		foreach (MonoBehaviour b in Scripts()) Call(b, method);
+		foreach (MonoBehaviour b in Scripts()) if (b.started) Call(b, method);
 	}
 
 	// Calls a script's method by name, public or not, as the engine does.
