@@ -455,9 +455,9 @@ public class GameController : MonoBehaviour
 			newGO.transform.parent = tf;
 			newGO.transform.position = tf.position;
 			asr.Play();
-			// The temporary object outlives the clip by 0.1 s so playback is not cut off. Pitch
-			// randomization does not change sound.length.
-			Destroy(newGO, sound.length + 0.1f);
+			// The temporary object outlives the clip by 0.1 s so playback is not cut off. A pitch
+			// below 1 slows playback, so the clip's length is divided by it.
+			Destroy(newGO, sound.length / asr.pitch + 0.1f);
 		}
 	}//end PlaySound
 	
