@@ -282,13 +282,13 @@ public class EnemyController : MonoBehaviour {
 			// Without shield the collision ends the game; with shield it uses up the shield and
 			// scores as a kill.
 			if(!GlobalVars.shieldOn){
-				((GameController) GlobalVars.gameController).StartCoroutine_Auto(((GameController) GlobalVars.gameController).EndGame());
+				GlobalVars.gameController.StartCoroutine_Auto(GlobalVars.gameController.EndGame());
 				
 				GlobalVars.playExplosion = true;
 				Instantiate(explosion, thisTransform.position, Quaternion.identity);
 				Destroy(gameObject);
 			}else{
-				((PlayerController) GlobalVars.playerController).TurnOffShield();
+				GlobalVars.playerController.TurnOffShield();
 				
 				GlobalVars.score += rewardPoints;
 				GlobalVars.playExplosion = true;

@@ -147,7 +147,7 @@ public class GameController : MonoBehaviour
 	
 	public virtual void Start()
 	{
-		GlobalVars.gameController = this as GameController;
+		GlobalVars.gameController = this;
 		GlobalVars.isPaused = false;
 		mainMenuPanel.BringIn();
 		InvokeRepeating("UpdateScoreboard", 2, scoreboardUpdateRate);
@@ -168,7 +168,7 @@ public class GameController : MonoBehaviour
 	public virtual void CallStartGame()
 	{
 		StartCoroutine(StartGame());
-		(GlobalVars.playerController as PlayerController).StartGame();
+		GlobalVars.playerController.StartGame();
 		FlurryAndroid.logEvent("Games", false);
 	}
 
@@ -207,7 +207,7 @@ public class GameController : MonoBehaviour
 			// The object may have been destroyed since FindObjectsOfType returned. Unity's
 			// overloaded bool check skips it, but it is still counted.
 			if(enemyController)
-				(enemyController as EnemyController).EndGame();
+				enemyController.EndGame();
 			thingsKilled++;
 			// Enemies and power-ups are ended three per frame-length wait, spreading the cleanup
 			// over several frames. The counter carries over into the power-up loop.
@@ -220,14 +220,14 @@ public class GameController : MonoBehaviour
 		powerUpControllers = FindObjectsOfType(typeof(PowerUpController)) as PowerUpController[];
 		foreach(PowerUpController powerUpController in powerUpControllers) {
 			if(powerUpController)
-				(powerUpController as PowerUpController).EndGame();
+				powerUpController.EndGame();
 			thingsKilled++;
 			if (thingsKilled > 2) {
 				yield return new WaitForSeconds(0.016f);
 				thingsKilled = 0;
 			}
 		}
-		(GlobalVars.playerController as PlayerController).StartCoroutine((GlobalVars.playerController as PlayerController).EndGame());
+		GlobalVars.playerController.StartCoroutine(GlobalVars.playerController.EndGame());
 		// The interstitial shows only if one was cached in Start or after the previous game. It is
 		// re-cached after the wait so the next game has one ready.
 		if (ChartBoostAndroid.hasCachedInterstitial(null)) {
@@ -647,8 +647,8 @@ public class GameController : MonoBehaviour
 		
 		// Screen scale is taken per axis against the 480x800 design size. offX is the horizontal
 		// letterbox margin in pixels when the height governs the scale.
-		scale = (float)Screen.height / designScreenHeight;
-		scaleh = (float)Screen.width / designScreenWidth;
+		scale = Screen.height / designScreenHeight;
+		scaleh = Screen.width / designScreenWidth;
 		
 		offX = (Screen.width - designScreenWidth * scale) * 0.5f;
 		offY = (Screen.height - designScreenHeight * scaleh) * 0.5f;

@@ -424,13 +424,13 @@ public class PlayerController : MonoBehaviour {
 		
 		// xMod is the pixel margin on each side once the 480 px design width is scaled to the
 		// screen height.
-		yScale = Screen.height/(float)( designScreenHeight );
-		xScale = Screen.width/(float)( designScreenWidth );
+		yScale = Screen.height/designScreenHeight;
+		xScale = Screen.width/designScreenWidth;
 		
 		// For example, 640x800 gives yScale 1 and xMod (640 - 480) / 2 = 80 px. Narrower screens
 		// give a negative margin and a smaller area.
-		xMod = (float)((Screen.width - (designScreenWidth * yScale))/2.0f);
-		yMod = (float)((Screen.height - (designScreenHeight * xScale))/2.0f);
+		xMod = (Screen.width - (designScreenWidth * yScale))/2.0f;
+		yMod = (Screen.height - (designScreenHeight * xScale))/2.0f;
 		
 		// World width of one pixel at depth 20, which turns the pixel margin into world units.
 		Vector3 screenOffset = thisCamera.ScreenToWorldPoint( new Vector3( 1, 1, 20 )) - thisCamera.ScreenToWorldPoint( new Vector3( 0, 0, 20 ));
