@@ -49,33 +49,25 @@ public class BiasController : MonoBehaviour {
 		// Right wins over left and top over bottom when both flags are set.
 		if(rightJustify)
 		{
-			float tmp = initialPosition.x + needsX* correctionVector.x;
-			
 			Vector3 tmpPosition = transform.position;
-			tmpPosition.x = tmp;
+			tmpPosition.x = initialPosition.x + needsX* correctionVector.x;
 			transform.position = tmpPosition;
 		}
 		else if (leftJustify) {
-			float tmp = initialPosition.x - (needsX* correctionVector.x);
-			
 			Vector3 tmpPosition = transform.position;
-			tmpPosition.x = tmp;
+			tmpPosition.x = initialPosition.x - (needsX* correctionVector.x);
 			transform.position = tmpPosition;
 		}
 
 		if (topJustify) {
-			float tmp = initialPosition.y + needsY * correctionVector.y;
-			
 			Vector3 tmpPosition = transform.position;
-			tmpPosition.y = tmp;
+			tmpPosition.y = initialPosition.y + needsY * correctionVector.y;
 			transform.position = tmpPosition;
 		}
 		else if(bottomJustify)
 		{
-			float tmp = initialPosition.y - needsY* correctionVector.y;
-
 			Vector3 tmpPosition = transform.position;
-			tmpPosition.y = tmp;
+			tmpPosition.y = initialPosition.y - needsY* correctionVector.y;
 			transform.position = tmpPosition;
 		}
 

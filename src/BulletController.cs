@@ -19,10 +19,8 @@ public class BulletController : MonoBehaviour {
 		thisTransform = transform;
 		
 		// rotate
-		float yRot = (Mathf.Atan2 (speedY, speedX) * Mathf.Rad2Deg) - 90;
-		
 		Vector3 tmpAngle = thisTransform.eulerAngles;
-		tmpAngle.z = yRot;
+		tmpAngle.z = (Mathf.Atan2 (speedY, speedX) * Mathf.Rad2Deg) - 90;
 		thisTransform.eulerAngles = tmpAngle;
 	}
 

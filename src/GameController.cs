@@ -201,8 +201,7 @@ public class GameController : MonoBehaviour
 		GlobalVars.isAlive = false;
 		GlobalVars.isPaused = false;
 		int thingsKilled = 0;
-		var enemyControllers = new EnemyController[0];
-		enemyControllers = FindObjectsOfType(typeof(EnemyController)) as EnemyController[];
+		var enemyControllers = FindObjectsOfType(typeof(EnemyController)) as EnemyController[];
 		foreach(EnemyController enemyController in enemyControllers) {
 			// The object may have been destroyed since FindObjectsOfType returned. Unity's
 			// overloaded bool check skips it, but it is still counted.
@@ -216,8 +215,7 @@ public class GameController : MonoBehaviour
 				thingsKilled = 0;
 			}
 		}
-		var powerUpControllers = new PowerUpController[0];
-		powerUpControllers = FindObjectsOfType(typeof(PowerUpController)) as PowerUpController[];
+		var powerUpControllers = FindObjectsOfType(typeof(PowerUpController)) as PowerUpController[];
 		foreach(PowerUpController powerUpController in powerUpControllers) {
 			if(powerUpController)
 				powerUpController.EndGame();
