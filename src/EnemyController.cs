@@ -6,7 +6,7 @@ public class EnemyController : MonoBehaviour {
 	public Transform thisTransform;
 	public int rewardPoints;
 	private Vector2 lastPosition;
-	private float playerAngle;
+	private float movementAngle;
 
 
 	private float spawnTime;
@@ -222,10 +222,10 @@ public class EnemyController : MonoBehaviour {
 		
 		
 		// rotate to movement angle
-		playerAngle = (Mathf.Atan2 (thisTransform.position.x - lastPosition.x, lastPosition.y - thisTransform.position.y)
+		movementAngle = (Mathf.Atan2 (thisTransform.position.x - lastPosition.x, lastPosition.y - thisTransform.position.y)
 		               * Mathf.Rad2Deg);
 		Vector3 tmpAngle = transform.eulerAngles;
-		tmpAngle.z = playerAngle;
+		tmpAngle.z = movementAngle;
 		transform.eulerAngles = tmpAngle;
 		
 		lastPosition = new Vector2 (thisTransform.position.x, thisTransform.position.y);

@@ -6,7 +6,7 @@ public class PowerUpController : MonoBehaviour {
 	public int rewardPoints = 50;
 	
 	private Vector2 lastPosition;
-	private float playerAngle;
+	private float movementAngle;
 	private float spawnTime;
 	
 	public bool moveDown = true;
