@@ -126,19 +126,19 @@ public class PlayerController : MonoBehaviour {
 				float newX = thisTransform.position.x + (inputX * moveSpeed * Time.deltaTime);
 				thisTransform.position = new Vector3( newX, thisTransform.position.y, thisTransform.position.z );
 					
-				float curZ = (inputX * -30.0f); 
-				modelHolder.eulerAngles = new Vector3( modelHolder.eulerAngles.x, curZ, modelHolder.eulerAngles.z );
+				float curY = (inputX * -30.0f); 
+				modelHolder.eulerAngles = new Vector3( modelHolder.eulerAngles.x, curY, modelHolder.eulerAngles.z );
 	
 			}
 			
 			if( thisTransform.position.x > maxX ) {
 				thisTransform.position = new Vector3( maxX, thisTransform.position.y, thisTransform.position.z );
-				float curZ = (inputX * 0.0f); 
-				modelHolder.eulerAngles = new Vector3( modelHolder.eulerAngles.x, curZ, modelHolder.eulerAngles.z );
+				float curY = (inputX * 0.0f); 
+				modelHolder.eulerAngles = new Vector3( modelHolder.eulerAngles.x, curY, modelHolder.eulerAngles.z );
 			} else if( thisTransform.position.x < -maxX ) {
 				thisTransform.position = new Vector3( -maxX, thisTransform.position.y, thisTransform.position.z );
-				float curZ = (inputX * 0.0f); 
-				modelHolder.eulerAngles = new Vector3( modelHolder.eulerAngles.x, curZ, modelHolder.eulerAngles.z );
+				float curY = (inputX * 0.0f); 
+				modelHolder.eulerAngles = new Vector3( modelHolder.eulerAngles.x, curY, modelHolder.eulerAngles.z );
 			}
 			
 			// fire automatically while alive
